@@ -50,10 +50,10 @@ public class Rules : Play
             int resyncs = Count("ReSyncWithServer was called");
             typeof(BasicPotNetworked).GetMethod("CheckReSyncRPC").Invoke(pot, stale);
             Assert.Equal(i == 5 ? resyncs : resyncs + 1, Count("ReSyncWithServer was called"));
+            Assert.Equal((0.75f, 0.125f), ((float)Field(pot, "wateredPercent"), (float)Field(pot, "grownPercent")));
+            Assert.True(pot.hasSeed && pot.canGrow && pot.isWatered && !pot.isGrown && !pot.hasLightStand && !pot.hasLight);
+            Assert.Equal(0.125f, ((GameObject)Field(pot, "plant_GO")).transform.localScale.x);
         }
-        Assert.Equal((0.75f, 0.125f), ((float)Field(pot, "wateredPercent"), (float)Field(pot, "grownPercent")));
-        Assert.True(pot.hasSeed && pot.canGrow && pot.isWatered && !pot.isGrown && !pot.hasLightStand);
-        Assert.Equal(0.125f, ((GameObject)Field(pot, "plant_GO")).transform.localScale.x);
     }
 
     [Fact]
