@@ -48,6 +48,10 @@ public static class Program
                 {
                     field.GetComponent<TMP_InputField>().text = string.Join(" ", words.Skip(2));
                 }
+                else
+                {
+                    Console.WriteLine("No active object named " + words[1]);
+                }
                 break;
             case "steam":
                 Steam(words);
@@ -58,11 +62,13 @@ public static class Program
             default:
                 foreach (string word in words)
                 {
-                    if (word.StartsWith("MouseX=") || word.StartsWith("MouseY="))
+                    if (word.StartsWith("MouseX="))
                     {
-                        float move = float.Parse(word.Substring(7), CultureInfo.InvariantCulture);
-                        mouseX = word[5] == 'X' ? move : mouseX;
-                        mouseY = word[5] == 'Y' ? move : mouseY;
+                        mouseX = float.Parse(word.Substring(7), CultureInfo.InvariantCulture);
+                    }
+                    else if (word.StartsWith("MouseY="))
+                    {
+                        mouseY = float.Parse(word.Substring(7), CultureInfo.InvariantCulture);
                     }
                     else if (Enum.TryParse(word, out KeyCode key))
                     {

@@ -79,7 +79,9 @@ namespace Steamworks
             return lobby;
         }
 
-        static Lobby? UsersLobby => lobbies.Where(l => l.Value.Members.Any(m => m.Id.Value == SteamClient.SteamId.Value)).Select(l => (Lobby?)new Lobby { Id = l.Key }).FirstOrDefault();
+        internal static bool IsUser(Friend friend) => friend.Id.Value == SteamClient.SteamId.Value;
+
+        static Lobby? UsersLobby => lobbies.Where(l => l.Value.Members.Any(IsUser)).Select(l => (Lobby?)new Lobby { Id = l.Key }).FirstOrDefault();
 
         public static void Joins(string friendName)
         {
@@ -179,7 +181,7 @@ namespace Steamworks.Data
         public void SetGameServer(SteamId steamServer)
         {
             State.GameServer = steamServer;
-            if (State.Members.Any(m => m.Id.Value == SteamClient.SteamId.Value))
+            if (State.Members.Any(OtherPlayers.IsUser))
             {
                 SteamMatchmaking.OnLobbyGameCreated?.Invoke(this, 0, 0, steamServer);
             }
@@ -187,13 +189,13 @@ namespace Steamworks.Data
 
         public void Join()
         {
-            State.Members.Add(new Friend { Id = SteamClient.SteamId, Name = SteamClient.Name });
+            State.Members.Add(OtherPlayers.Account(SteamClient.Name));
             SteamMatchmaking.OnLobbyEntered?.Invoke(this);
         }
 
         public void Leave()
         {
-            State?.Members.RemoveAll(m => m.Id.Value == SteamClient.SteamId.Value);
+            State?.Members.RemoveAll(OtherPlayers.IsUser);
         }
 
         public override string ToString()
