@@ -298,6 +298,13 @@ public class BasicPotNetworked : NetworkBehaviour
             return;
         }
 
+        // Cleared first, so that a flag, object or wet material that the server no longer has does
+        // not stay, and WaterPlant below is not refused for the client's own stale water or growth.
+        ResetPlantPot();
+        hasLightStand = false;
+        hasLight = false;
+        LightStand_GO.SetActive(false);
+        growLight_GO.SetActive(false);
         grownPercent = _grownPercent;
         // Scale can be taken from grownPercent because growth adds the same amount to all three
         // axes, starting from zero after a reset.

@@ -87,8 +87,8 @@ public class GameManager : NetworkBehaviour
             {
                 var go = Instantiate(WorldDropItem);
                 go.transform.position = Position;
-                go.GetComponent<InteractBlock>().ItemName = Type;
-                go.GetComponent<InteractBlock>().Quantity = 1;
+                go.GetComponent<InteractBlock>().ItemName.Value = Type;
+                go.GetComponent<InteractBlock>().Quantity.Value = 1;
                 go.Spawn();
             }
         }

@@ -1,7 +1,8 @@
+using Unity.Collections;
 using Unity.Netcode;
 using UnityEngine;
 
-public class InteractBlock : MonoBehaviour
+public class InteractBlock : NetworkBehaviour
 {
     NetworkObject LocalPlayerObject;
     [SerializeField]
@@ -11,8 +12,8 @@ public class InteractBlock : MonoBehaviour
     GameObject GameManager;
 
 
-    public string ItemName = "";
-    public int Quantity = 1;
+    public NetworkVariable<FixedString64Bytes> ItemName = new NetworkVariable<FixedString64Bytes>("");
+    public NetworkVariable<int> Quantity = new NetworkVariable<int>(1);
 
     [SerializeField]
     GameObject InteractText;
@@ -37,7 +38,7 @@ public class InteractBlock : MonoBehaviour
         {
             if ((LocalPlayerObject.transform.position - transform.position).magnitude <= DistanceToInteract)
             {
-                InteractText.GetComponent<TMPro.TMP_Text>().text = "Press F To Pick Up ( " + ItemName + " | " + Quantity + "X)";
+                InteractText.GetComponent<TMPro.TMP_Text>().text = "Press F To Pick Up ( " + ItemName.Value + " | " + Quantity.Value + "X)";
 
                 InteractText.transform.LookAt(LocalPlayerObject.transform.position);
                 InteractText.transform.Rotate(Vector3.up, 180);

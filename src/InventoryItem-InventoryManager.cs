@@ -112,7 +112,7 @@ public class InventoryManager : NetworkBehaviour
 
     void DropItem()
     {
-        if (SlotItems[Selection].GetQuantity() >= 1)
+        if (SlotItems[Selection].GetQuantity() >= 1 && LocalPlayerObject != null)
         {
             SlotItems[Selection].SetQuantity(SlotItems[Selection].GetQuantity() - 1);
             GameManager.GetComponent<GameManager>().SpawnWorldDropItemRpc("WorldDropItem", SlotItems[Selection].GetName(), LocalPlayerObject.transform.position);

@@ -91,14 +91,14 @@ public class PlayerScript : MonoBehaviour
                 
                 
                 RaycastHit hit;
-                if (Physics.Raycast(Camera.GetComponent<Camera>().ScreenPointToRay(Input.mousePosition), out hit))
+                bool HasHit = Physics.Raycast(Camera.GetComponent<Camera>().ScreenPointToRay(Input.mousePosition), out hit);
+                if (HasHit)
                 {
                     Debug.DrawLine(Camera.transform.position, hit.point);
                 }
 
-                // A click is sent even when the raycast missed, in which case hit is default and
-                // the item spawns at the world origin.
-                if (Input.GetMouseButtonDown(0))
+                // A click places an item only where the raycast hit something.
+                if (Input.GetMouseButtonDown(0) && HasHit)
                 {
                     DoInvokeSpawnItem("GrowPot", hit.point);
                 }

@@ -1,7 +1,8 @@
 // Stand-in for Unity's Netcode for GameObjects (Unity.Netcode), its Unity Transport (Unity.Netcode.Transports.UTP) and the
 // Facepunch transport (Netcode.Transports.Facepunch). One process plays the whole network and no second peer exists:
 // StartHost makes it server and client, StartClient a client, and an RPC method runs where it is called, as on a host.
-// The transports only hold what they are given.
+// The transports only hold what they are given, and a NetworkVariable only holds its value. Unity.Collections'
+// FixedString64Bytes, the string that a NetworkVariable carries, is here too.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -108,6 +109,18 @@ namespace Unity.Netcode
         }
     }
 
+    public class NetworkVariable<T>
+    {
+        public T Value;
+
+        public NetworkVariable(T value = default)
+        {
+            Value = value;
+        }
+
+        public override string ToString() => Value.ToString();
+    }
+
     public enum SendTo
     {
         Server
@@ -130,6 +143,23 @@ namespace Unity.Netcode
     public struct ClientRpcSendParams
     {
         public IReadOnlyList<ulong> TargetClientIds;
+    }
+}
+
+namespace Unity.Collections
+{
+    public struct FixedString64Bytes
+    {
+        readonly string value;
+
+        public FixedString64Bytes(string source)
+        {
+            value = source;
+        }
+
+        public static implicit operator FixedString64Bytes(string source) => new FixedString64Bytes(source);
+
+        public override string ToString() => value ?? "";
     }
 }
 

@@ -1,6 +1,6 @@
 // Stand-in for the Unity engine (UnityEngine, UnityEngine.UI, UnityEngine.SceneManagement): only the members that src/ calls,
 // and Engine, the engine's own part that the start drives (the scene, the frame loop, Destroy timers and scene loads).
-// There is no renderer and no physics: nothing is drawn, and Physics.Raycast has no colliders to hit.
+// There is no renderer: nothing is drawn, and the only collider that Physics.Raycast can hit is the scenes' floor, the plane y = 0.
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -426,10 +426,16 @@ namespace UnityEngine
 
     public static class Physics
     {
+        // A ray that points down meets the floor; one that does not points at empty sky and misses.
         public static bool Raycast(Ray ray, out RaycastHit hitInfo)
         {
             hitInfo = default;
-            return false;
+            if (ray.direction.y >= 0)
+            {
+                return false;
+            }
+            hitInfo.point = ray.origin + ray.direction * (-ray.origin.y / ray.direction.y);
+            return true;
         }
     }
 

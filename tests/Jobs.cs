@@ -90,11 +90,11 @@ public class Jobs : Play
     [Fact]
     public void Build_mode_places_a_grow_pot_for_the_host_only()
     {
-        Start("TestingGrounds", "wait 2", "Mouse0", "B");
-        Assert.Contains("Creating GrowPot At (0.00, 0.00, 0.00)", Log);
+        Start("TestingGrounds", "wait 2", "MouseY=-22.5", "Mouse0", "MouseY=45", "Mouse0", "B");
+        Assert.Contains("Creating GrowPot At (0.00, 0.00, 1.60)", Log);
         Assert.NotNull(GameObject.Find("GrowPot(Clone)"));
         Assert.False(Get<MeshRenderer>("ObjectGhost").enabled);
-        Run("Mouse0");
+        Run("MouseY=-45", "Mouse0");
         Assert.Equal(1, Count("Creating GrowPot"));
 
         Start("Game", "wait 1", "click GameManager ClientButton", "Mouse0");
@@ -111,7 +111,7 @@ public class Jobs : Play
         Run("X", "wait 1");
         Assert.Equal(GameObject.Find("Slot3").transform.position, GameObject.Find("SlotMarker").transform.position);
         Assert.Equal(item.GetName() + "\n[" + (quantity - 1) + "X]", Get<TMP_Text>("Slot3Text").text);
-        Assert.Equal(item.GetName(), Get<InteractBlock>("WorldDropItem(Clone)").ItemName);
+        Assert.Equal(item.GetName(), Get<InteractBlock>("WorldDropItem(Clone)").ItemName.Value.ToString());
     }
 
     [Fact]
@@ -120,7 +120,7 @@ public class Jobs : Play
         Start("TestingGrounds", "wait 2", "X");
         Hold("W", 5);
         GameObject prompt = GameObject.Find("InteractText");
-        Assert.Equal("Press F To Pick Up ( " + Get<InteractBlock>("WorldDropItem(Clone)").ItemName + " | 1X)", prompt.GetComponent<TMP_Text>().text);
+        Assert.Equal("Press F To Pick Up ( " + Get<InteractBlock>("WorldDropItem(Clone)").ItemName.Value + " | 1X)", prompt.GetComponent<TMP_Text>().text);
         Assert.Equal(-1f, (prompt.transform.rotation * Vector3.forward).z, 3);
         Hold("W", 11);
         Assert.Null(GameObject.Find("InteractText"));

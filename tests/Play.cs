@@ -50,7 +50,7 @@ public abstract class Play
     // The Game scene's BasicPot, or a GrowPot placed by the host's click; both take the same clicks.
     protected dynamic StartPot(string pot, params string[] clicks)
     {
-        Start(pot == "BasicPot" ? "Game" : "TestingGrounds", "wait 2", pot == "BasicPot" ? "wait 1" : "Mouse0");
+        Start(pot == "BasicPot" ? "Game" : "TestingGrounds", "wait 2", "MouseY=-100", pot == "BasicPot" ? "wait 1" : "Mouse0");
         foreach (string click in clicks)
         {
             Run("click " + pot + " " + click);

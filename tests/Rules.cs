@@ -57,6 +57,21 @@ public class Rules : Play
     }
 
     [Fact]
+    public void Resync_clears_what_the_server_has_not_and_waters_a_pot_the_client_has_grown()
+    {
+        var pot = (BasicPotNetworked)StartPot("GrowPot(Clone)", "AddGrowMedium", "AddSeed", "AddLightStand", "AddGrowLight", "WaterPlant");
+        Run("wait 250");
+        var medium = (GameObject)Field(pot, "growingMedium_GO");
+        pot.ReSyncWithServerClientRPC(1f, 0f, 1f, 0f, 1f, true, true, true, true, true, true, false);
+        Assert.True(pot.isWatered && !pot.isGrown);
+        Assert.Equal("GrowingMediumWet", medium.GetComponent<Renderer>().material.name);
+        pot.ReSyncWithServerClientRPC(0f, 0f, 1f, 0f, 1f, false, false, false, false, false, false, false);
+        Assert.False(pot.isWatered || pot.hasGrowMedium || pot.hasSeed || pot.hasLightStand || pot.hasLight || pot.canGrow);
+        Assert.False(medium.activeSelf || ((GameObject)Field(pot, "growLight_GO")).activeSelf);
+        Assert.Equal("GrowingMediumDry", medium.GetComponent<Renderer>().material.name);
+    }
+
+    [Fact]
     public void A_member_does_not_start_the_game_but_follows_the_owner_as_a_client()
     {
         Start("Lobby", "wait 2", "steam invites Alice", "click InviteButton(Clone) JoinFriend", "click SteamLobbyManager StartGame");
