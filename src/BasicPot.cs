@@ -51,27 +51,27 @@ public class BasicPot : MonoBehaviour
 
     public void WaterPlant()
     {
-        bool returnbool = true;
+        bool passedChecks = true;
 
         // Watering is refused above half saturation; any refusal reason logs, and all are checked
         // before returning.
         if (wateredPercent > 0.5)
         {
             Debug.LogWarning("Cant water, growing medium is saturated (" + name + ")");
-            returnbool = false;
+            passedChecks = false;
         }
         if (!hasGrowMedium)
         {
             Debug.LogWarning("Cant water, plant pot has no grow medium (" +  name + ")");
-            returnbool = false;
+            passedChecks = false;
         }
         if (isGrown)
         {
             Debug.LogWarning("Cant water, plant is fully grown (" +  name + ")");
-            returnbool = false;
+            passedChecks = false;
         }
 
-        if (!returnbool) return;
+        if (!passedChecks) return;
 
         isWatered = true;
         wateredPercent = 1;
