@@ -54,8 +54,8 @@ public class InventoryManager : NetworkBehaviour
     string GetRandomItemName()
     {
         string result = "";
-        int inter = UnityEngine.Random.Range(1, 11);
-        switch (inter)
+        int itemNumber = UnityEngine.Random.Range(1, 11);
+        switch (itemNumber)
         {
             case 1:
                 result = "Space Weed";
