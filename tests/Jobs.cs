@@ -7,7 +7,7 @@ using Unity.Netcode.Transports.UTP;
 using UnityEngine;
 using Xunit;
 
-// One test a job of the start, in the order of ../shared/jobs.md.
+// One test for each thing a user does from the start.
 public class Jobs : Play
 {
     [Fact]
