@@ -117,8 +117,6 @@ namespace Unity.Netcode
         {
             Value = value;
         }
-
-        public override string ToString() => Value.ToString();
     }
 
     public enum SendTo
